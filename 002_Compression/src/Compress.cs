@@ -13,10 +13,10 @@ public static partial class Compress
   /// Returns a closure whose first call yields 1, then 2 and so on. Each counter() call gets its
   /// own independent count.
   /// </summary>
-  public static FastFunc<Unit, int> counter()
+  public static FSharpFunc<Unit, int> counter()
   {
-    Ref<int> count = Operators.@ref<int>(0);
-    FastFunc<Unit, int> next = new Compress.CounterNext(count);
+    FSharpRef<int> count = Operators.Ref<int>(0);
+    FSharpFunc<Unit, int> next = new Compress.CounterNext(count);
     return next;
   }
 
@@ -27,11 +27,8 @@ public static partial class Compress
   /// </summary>
   public static Tuple<T, int> seqmaxindex<T>(IEnumerable<T> sequence)
   {
-    T max = SeqModule.max<T>(sequence);
-    // An unbounded index stream, cut short by zip at the sequence's length.
-    IEnumerable<int> indices = SeqModule.init_infinite<int>(new Compress.IdentityRead());
-    IEnumerable<Tuple<int, T>> indexed = SeqModule.zip<int, T>(indices, sequence);
-    int index = SeqModule.find_index<T, int>(new Compress.EqualsTargetCheck<T>(max), indexed);
+    T max = SeqModule.Max<T>(sequence);
+    int index = SeqModule.FindIndex<T>(new Compress.EqualsTargetCheck<T>(max), sequence);
     return new Tuple<T, int>(max, index);
   }
 
@@ -44,9 +41,9 @@ public static partial class Compress
     T[] src = alignment.src;
     T[] dest = alignment.dest2;
     Compress.fromMatrix matrix = alignment.lastMatrix;
-    FSharpList<Tuple<int, int, int>> script = FSharpList<Tuple<int, int, int>>.uniq_Empty;
-    int srcPos = ArrayModule.length<T>(src) - 1;
-    int destPos = ArrayModule.length<T>(dest) - 1;
+    FSharpList<Tuple<int, int, int>> script = FSharpList<Tuple<int, int, int>>.Empty;
+    int srcPos = ArrayModule.Length<T>(src) - 1;
+    int destPos = ArrayModule.Length<T>(dest) - 1;
     // Stops as soon as either read is used up. Any leading bases of dest that were not reached
     // stay uncovered and end up among the leftover bases.
     while (srcPos >= 0 && destPos >= 0)
@@ -89,22 +86,22 @@ public static partial class Compress
         destPos = destPos - run;
         // After the subtraction the positions sit one before the run, so +1 gives the run's first
         // index. A run that ended at 5 with length 3 is stored as starting at 3.
-        script = new FSharpList<Tuple<int, int, int>>._Cons(new Tuple<int, int, int>(srcPos + 1, destPos + 1, run), script);
+        script = FSharpList<Tuple<int, int, int>>.Cons(new Tuple<int, int, int>(srcPos + 1, destPos + 1, run), script);
         // A run is always followed by a Mismatch step. If no bases matched, a zero-length entry is
         // still added here and removed by the filter below.
         matrix = Compress.fromMatrix.get_uniq_Mismatch();
       }
     }
     // Drops zero-length runs, which occur when the state says Match but the current bases differ.
-    return SeqModule.filter<Tuple<int, int, int>>(new Compress.HasPositiveLength(), script);
+    return SeqModule.Filter<Tuple<int, int, int>>(new Compress.HasPositiveLength(), script);
   }
 
   public static QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> create_vertices(byte[][] reads)
   {
     // The flag allows parallel edges between the same pair of reads.
     QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> graph = new QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>(true);
-    int count = ArrayModule.length<byte[]>(reads);
-    int[] vertices = ArrayModule.init<int>(count, new Compress.IdentityVertex());
+    int count = ArrayModule.Length<byte[]>(reads);
+    int[] vertices = ArrayModule.Initialize<int>(count, new Compress.IdentityVertex());
     graph.AddVertexRange(vertices);
     return graph;
   }
@@ -115,7 +112,7 @@ public static partial class Compress
     // Edge costs are keyed by the edge value. Equal SEdge values with the same source and target
     // share one cost entry.
     Dictionary<QuickGraph.SEdge<int>, int> edgeCost = new Dictionary<QuickGraph.SEdge<int>, int>(graph.VertexCount);
-    SeqModule.iteri<Indexer.Pair[]>(new Compress.GraphEdgeBuilder(reads, graph, edgeCost), neighbor_array);
+    SeqModule.IterateIndexed<Indexer.Pair[]>(new Compress.GraphEdgeBuilder(reads, graph, edgeCost), neighbor_array);
     return new Compress.overlap_graph(reads, graph, edgeCost);
   }
 
@@ -130,14 +127,14 @@ public static partial class Compress
     IEnumerable<KeyValuePair<int, QuickGraph.SEdge<int>>> mst = edgeCosts_mst_tuple_1;
     HashSet<int> roots = new HashSet<int>();
     Dictionary<int, QuickGraph.SEdge<int>> encoded_reads = new Dictionary<int, QuickGraph.SEdge<int>>(1000);
-    FastFunc<int, FastFunc<QuickGraph.SEdge<int>, Option<int>>> is_unprofitable_edge = new Compress.EncodeIfProfitable(edgeCost, encoded_reads);
-    FastFunc<int, Unit> add_root = new Compress.RootCollector(roots);
+    FSharpFunc<int, FSharpFunc<QuickGraph.SEdge<int>, FSharpOption<int>>> is_unprofitable_edge = new Compress.EncodeIfProfitable(edgeCost, encoded_reads);
+    FSharpFunc<int, Unit> add_root = new Compress.RootCollector(roots);
     // This must run first. It fills encoded_reads as a side effect, and the filter on the next
     // line depends on that being complete.
-    SeqModule.iter<int>(add_root, SeqModule.choose<Option<int>, int>(new Compress.IdentityOption(), SeqModule.map<KeyValuePair<int, QuickGraph.SEdge<int>>, Option<int>>(new Compress.UnprofitableEdgeMapper(is_unprofitable_edge), mst)));
+    SeqModule.Iterate<int>(add_root, SeqModule.Choose<FSharpOption<int>, int>(new Compress.IdentityOption(), SeqModule.Map<KeyValuePair<int, QuickGraph.SEdge<int>>, FSharpOption<int>>(new Compress.UnprofitableEdgeMapper(is_unprofitable_edge), mst)));
     // to_list forces the index range eagerly. Any read never reached by a tree edge, such as the
     // start vertex of each search, becomes a root.
-    SeqModule.iter<int>(add_root, SeqModule.filter<int>(new Compress.IsNotEncoded(encoded_reads), ExtraTopLevelOperators.seq<int>(SeqModule.to_list<int>(new Compress.ReadIndexSeq(num_reads)))));
+    SeqModule.Iterate<int>(add_root, SeqModule.Filter<int>(new Compress.IsNotEncoded(encoded_reads), Operators.CreateSequence<int>(SeqModule.ToList<int>(new Compress.ReadIndexSeq(num_reads)))));
     return new Tuple<HashSet<int>, Dictionary<int, QuickGraph.SEdge<int>>>(roots, encoded_reads);
   }
 
@@ -145,11 +142,11 @@ public static partial class Compress
   {
     HashSet<int> roots = roots_and_encoded_reads_0;
     Dictionary<int, QuickGraph.SEdge<int>> encoded_reads = roots_and_encoded_reads_1;
-    Printf.printf<Unit>(new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Entering encode\n"));
+    PrintfModule.PrintFormat<Unit>(new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Entering encode\n"));
     // Lazy. A script is computed for each encoded read only when the result is enumerated, and
     // again on every enumeration.
-    FastFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>> computeScript = new Compress.ComputeEdgeScript(reads, seed_index);
-    IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> codes = SeqModule.map<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>>(computeScript, encoded_reads);
+    FSharpFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>> computeScript = new Compress.ComputeEdgeScript(reads, seed_index);
+    IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> codes = SeqModule.Map<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>>(computeScript, encoded_reads);
     return new Tuple<HashSet<int>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>>>(roots, codes);
   }
 
@@ -159,14 +156,14 @@ public static partial class Compress
   /// </summary>
   public static byte[] get_not_encoded_in_dest(byte[] source, byte[] dest, IEnumerable<Tuple<int, int, int>> edits)
   {
-    int destLength = ArrayModule.length<byte>(dest);
+    int destLength = ArrayModule.Length<byte>(dest);
     // A final sentinel run of length 0 starting at dest's length makes the walk emit the tail
     // after the last real run. Without it, trailing uncovered bases would be lost.
-    IEnumerable<Tuple<int, int, int>> edits_append = SeqModule.append<Tuple<int, int, int>>(edits, ExtraTopLevelOperators.seq<Tuple<int, int, int>>(new FSharpList<Tuple<int, int, int>>._Cons(new Tuple<int, int, int>(0, destLength, 0), FSharpList<Tuple<int, int, int>>.uniq_Empty)));
+    IEnumerable<Tuple<int, int, int>> edits_append = SeqModule.Append<Tuple<int, int, int>>(edits, Operators.CreateSequence<Tuple<int, int, int>>(FSharpList<Tuple<int, int, int>>.Cons(new Tuple<int, int, int>(0, destLength, 0), FSharpList<Tuple<int, int, int>>.Empty)));
     // This is shared mutable state between the runs. Enumerating the result a second time would
     // start from the stale position, so the result is materialised once into an array.
-    Ref<int> current_position = Operators.@ref<int>(0);
-    byte[] notEncoded = SeqModule.to_array<byte>(new Compress.EncodedBytesSeq(dest, edits_append, current_position));
+    FSharpRef<int> current_position = Operators.Ref<int>(0);
+    byte[] notEncoded = SeqModule.ToArray<byte>(new Compress.EncodedBytesSeq(dest, edits_append, current_position));
     return notEncoded;
   }
 
@@ -181,16 +178,16 @@ public static partial class Compress
     IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> codes = roots_codes_1;
     IEnumerable<byte[]> rootReads = new Compress.RootReadsSeq(reads, roots);
     Dictionary<int, int> placements = new Dictionary<int, int>();
-    SeqModule.iteri<int>(new Compress.RecordPlacement(placements), roots);
+    SeqModule.IterateIndexed<int>(new Compress.RecordPlacement(placements), roots);
     int num_of_roots = roots.Count;
     // Fails with no roots, because every encoded read needs a chain back to some root.
     if (num_of_roots == 0)
     {
-      Operators.failwith<Unit>("no roots!\n");
+      Operators.FailWith<Unit>("no roots!\n");
     }
     // The mapped code sequence is lazy. The placements dictionary is only complete once it has
     // been fully enumerated, so reorder must run after that.
-    return new Tuple<Dictionary<int, int>, Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>>(placements, new Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>(rootReads, SeqModule.mapi<Tuple<int, int, Tuple<int, int, int>[]>, Tuple<int, int, Tuple<int, int, int>[], byte[]>>(new Compress.PlaceCodeFunc(reads, placements, num_of_roots), codes)));
+    return new Tuple<Dictionary<int, int>, Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>>(placements, new Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>(rootReads, SeqModule.MapIndexed<Tuple<int, int, Tuple<int, int, int>[]>, Tuple<int, int, Tuple<int, int, int>[], byte[]>>(new Compress.PlaceCodeFunc(reads, placements, num_of_roots), codes)));
   }
 
   /// <summary>
@@ -206,7 +203,7 @@ public static partial class Compress
     List<byte> edits_len_array = new List<byte>();
     List<byte> script_length_array = new List<byte>();
     List<byte> not_encoded_array = new List<byte>();
-    SeqModule.iteri<Tuple<int, int, Tuple<int, int, int>[], byte[]>>(new Compress.SegmentArrayAppender(src_loc_array, lengths_array, edits_src_array, edits_dest_array, edits_len_array, script_length_array, not_encoded_array), codes);
+    SeqModule.IterateIndexed<Tuple<int, int, Tuple<int, int, int>[], byte[]>>(new Compress.SegmentArrayAppender(src_loc_array, lengths_array, edits_src_array, edits_dest_array, edits_len_array, script_length_array, not_encoded_array), codes);
     return new Tuple<List<byte>, List<byte>, List<byte>, List<byte>, List<byte>, List<byte>, List<byte>>(src_loc_array, lengths_array, edits_src_array, edits_dest_array, edits_len_array, script_length_array, not_encoded_array);
   }
 
@@ -217,8 +214,8 @@ public static partial class Compress
   public static byte[][] read_seqs(string filename)
   {
     ASCIIEncoding encoding = new ASCIIEncoding();
-    FastFunc<byte[], byte[]> encodeWord = new Compress.EncodeWordFunc();
-    return SeqModule.to_array<byte[]>(SeqModule.map<byte[], byte[]>(encodeWord, SeqModule.map<string, byte[]>(new Compress.AsciiEncodeFunc(encoding), SeqModule.truncate<string>(50000, new Compress.FastaLineSeq(filename)))));
+    FSharpFunc<byte[], byte[]> encodeWord = new Compress.EncodeWordFunc();
+    return SeqModule.ToArray<byte[]>(SeqModule.Map<byte[], byte[]>(encodeWord, SeqModule.Map<string, byte[]>(new Compress.AsciiEncodeFunc(encoding), SeqModule.Truncate<string>(50000, new Compress.FastaLineSeq(filename)))));
   }
 
   /// <summary>
@@ -227,16 +224,16 @@ public static partial class Compress
   /// </summary>
   public static byte[][] reorder(byte[][] reads, Dictionary<int, int> placements)
   {
-    int readCount = ArrayModule.length<byte[]>(reads);
+    int readCount = ArrayModule.Length<byte[]>(reads);
     int placementCount = placements.Count;
     if (readCount != placementCount)
     {
-      Operators.failwith<Unit>("The numbers of reads and placements differ");
+      Operators.FailWith<Unit>("The numbers of reads and placements differ");
     }
-    return ArrayModule.init<byte[]>(readCount, new Compress.ReadAtPlacement(reads, placements));
+    return ArrayModule.Initialize<byte[]>(readCount, new Compress.ReadAtPlacement(reads, placements));
   }
 
-  internal class ReadAtPlacement : FastFunc<int, byte[]>
+  internal class ReadAtPlacement : FSharpFunc<int, byte[]>
   {
     public byte[][] reads;
     public Dictionary<int, int> placements;
@@ -280,7 +277,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class AsciiEncodeFunc : FastFunc<string, byte[]>
+  internal class AsciiEncodeFunc : FSharpFunc<string, byte[]>
   {
     public ASCIIEncoding encoding;
     internal AsciiEncodeFunc(ASCIIEncoding encoding)
@@ -294,20 +291,20 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class EncodeWordFunc : FastFunc<byte[], byte[]>
+  internal class EncodeWordFunc : FSharpFunc<byte[], byte[]>
   {
     internal EncodeWordFunc()
     {
     }
     public override byte[] Invoke(byte[] word)
     {
-      FastFunc<byte, byte> code = new Compress.NucleotideCode();
-      return ArrayModule.map<byte, byte>(code, word);
+      FSharpFunc<byte, byte> code = new Compress.NucleotideCode();
+      return ArrayModule.Map<byte, byte>(code, word);
     }
   }
 
   [Serializable]
-  internal class NucleotideCode : FastFunc<byte, byte>
+  internal class NucleotideCode : FSharpFunc<byte, byte>
   {
     internal NucleotideCode()
     {
@@ -333,12 +330,12 @@ public static partial class Compress
         case (byte)'g':
           return 3;
         default:
-          return Operators.failwith<byte>("Unknown letter in fasta string");
+          return Operators.FailWith<byte>("Unknown letter in fasta string");
       }
     }
   }
 
-  internal class ByteFileWriter : FastFunc<byte, Unit>
+  internal class ByteFileWriter : FSharpFunc<byte, Unit>
   {
     public FileStream roots_file;
     internal ByteFileWriter(FileStream roots_file)
@@ -353,7 +350,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal partial class SegmentArrayAppender : OptimizedClosures.FastFunc2<int, Tuple<int, int, Tuple<int, int, int>[], byte[]>, Unit>
+  internal partial class SegmentArrayAppender : OptimizedClosures.FSharpFunc<int, Tuple<int, int, Tuple<int, int, int>[], byte[]>, Unit>
   {
     public List<byte> src_loc_array;
     public List<byte> lengths_array;
@@ -374,7 +371,7 @@ public static partial class Compress
     }
   }
 
-  internal class PlaceCodeFunc : OptimizedClosures.FastFunc2<int, Tuple<int, int, Tuple<int, int, int>[]>, Tuple<int, int, Tuple<int, int, int>[], byte[]>>
+  internal class PlaceCodeFunc : OptimizedClosures.FSharpFunc<int, Tuple<int, int, Tuple<int, int, int>[]>, Tuple<int, int, Tuple<int, int, int>[], byte[]>>
   {
     public byte[][] reads;
     public Dictionary<int, int> placements;
@@ -401,14 +398,14 @@ public static partial class Compress
       // The source's placement must already be recorded, either as a root or as an earlier code.
       // Otherwise TryGetValue leaves 0 and the reference silently points at placement 0.
       placements.TryGetValue(source, out sourcePlacement);
-      int destLength = ArrayModule.length<byte>(reads[dest]);
+      int destLength = ArrayModule.Length<byte>(reads[dest]);
       byte[] notEncoded = Compress.get_not_encoded_in_dest(reads[source], reads[dest], script);
       return new Tuple<int, int, Tuple<int, int, int>[], byte[]>(sourcePlacement, destLength, script, notEncoded);
     }
   }
 
   [Serializable]
-  internal class RecordPlacement : OptimizedClosures.FastFunc2<int, int, Unit>
+  internal class RecordPlacement : OptimizedClosures.FSharpFunc<int, int, Unit>
   {
     public Dictionary<int, int> placements;
     internal RecordPlacement(Dictionary<int, int> placements)
@@ -448,8 +445,8 @@ public static partial class Compress
   {
     public byte[] dest;
     public IEnumerable<Tuple<int, int, int>> edits_append;
-    public Ref<int> current_position;
-    public EncodedBytesSeq(byte[] dest, IEnumerable<Tuple<int, int, int>> edits_append, Ref<int> current_position)
+    public FSharpRef<int> current_position;
+    public EncodedBytesSeq(byte[] dest, IEnumerable<Tuple<int, int, int>> edits_append, FSharpRef<int> current_position)
     {
       this.dest = dest;
       this.edits_append = edits_append;
@@ -481,7 +478,7 @@ public static partial class Compress
     }
   }
 
-  internal class ComputeEdgeScript : FastFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>>
+  internal class ComputeEdgeScript : FSharpFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, Tuple<int, int, Tuple<int, int, int>[]>>
   {
     public byte[][] reads;
     public Dictionary<int, List<Indexer.Seed>> seed_index;
@@ -505,7 +502,7 @@ public static partial class Compress
       {
         source = edge.Target;
       }
-      Tuple<int, int, int>[] script = Compress.compute_script(reads, seed_index, source, dest);
+      Tuple<int, int, int>[] script = Indexer.fast_overlap2reads(reads, seed_index, source, dest);
       return new Tuple<int, int, Tuple<int, int, int>[]>(source, dest, script);
     }
   }
@@ -533,7 +530,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class IsNotEncoded : FastFunc<int, bool>
+  internal class IsNotEncoded : FSharpFunc<int, bool>
   {
     public Dictionary<int, QuickGraph.SEdge<int>> encoded_reads;
     internal IsNotEncoded(Dictionary<int, QuickGraph.SEdge<int>> encoded_reads)
@@ -548,33 +545,33 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class UnprofitableEdgeMapper : FastFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, Option<int>>
+  internal class UnprofitableEdgeMapper : FSharpFunc<KeyValuePair<int, QuickGraph.SEdge<int>>, FSharpOption<int>>
   {
-    public FastFunc<int, FastFunc<QuickGraph.SEdge<int>, Option<int>>> is_unprofitable_edge;
-    internal UnprofitableEdgeMapper(FastFunc<int, FastFunc<QuickGraph.SEdge<int>, Option<int>>> is_unprofitable_edge)
+    public FSharpFunc<int, FSharpFunc<QuickGraph.SEdge<int>, FSharpOption<int>>> is_unprofitable_edge;
+    internal UnprofitableEdgeMapper(FSharpFunc<int, FSharpFunc<QuickGraph.SEdge<int>, FSharpOption<int>>> is_unprofitable_edge)
     {
       this.is_unprofitable_edge = is_unprofitable_edge;
     }
-    public override Option<int> Invoke(KeyValuePair<int, QuickGraph.SEdge<int>> kvp)
+    public override FSharpOption<int> Invoke(KeyValuePair<int, QuickGraph.SEdge<int>> kvp)
     {
-      return FastFunc<int, QuickGraph.SEdge<int>>.InvokeFast<Option<int>>(is_unprofitable_edge, kvp.Key, kvp.Value);
+      return FSharpFunc<int, QuickGraph.SEdge<int>>.InvokeFast<FSharpOption<int>>(is_unprofitable_edge, kvp.Key, kvp.Value);
     }
   }
 
   [Serializable]
-  internal class IdentityOption : FastFunc<Option<int>, Option<int>>
+  internal class IdentityOption : FSharpFunc<FSharpOption<int>, FSharpOption<int>>
   {
     internal IdentityOption()
     {
     }
-    public override Option<int> Invoke(Option<int> x)
+    public override FSharpOption<int> Invoke(FSharpOption<int> x)
     {
       return x;
     }
   }
 
   [Serializable]
-  internal class RootCollector : FastFunc<int, Unit>
+  internal class RootCollector : FSharpFunc<int, Unit>
   {
     public HashSet<int> roots;
     internal RootCollector(HashSet<int> roots)
@@ -589,7 +586,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class EncodeIfProfitable : OptimizedClosures.FastFunc2<int, QuickGraph.SEdge<int>, Option<int>>
+  internal class EncodeIfProfitable : OptimizedClosures.FSharpFunc<int, QuickGraph.SEdge<int>, FSharpOption<int>>
   {
     public Dictionary<QuickGraph.SEdge<int>, int> edgeCost;
     public Dictionary<int, QuickGraph.SEdge<int>> encoded_reads;
@@ -603,7 +600,7 @@ public static partial class Compress
     /// more. A missing edge counts as cost 0 and is therefore encoded. Only a negative cost returns
     /// the vertex, which then becomes a root.
     /// </summary>
-    public override Option<int> Invoke(int vertex, QuickGraph.SEdge<int> edge)
+    public override FSharpOption<int> Invoke(int vertex, QuickGraph.SEdge<int> edge)
     {
       int cost = 0;
       edgeCost.TryGetValue(edge, out cost);
@@ -614,7 +611,7 @@ public static partial class Compress
         encoded_reads.Add(vertex, edge);
         return null;
       }
-      return new Option<int>(vertex);
+      return FSharpOption<int>.Some(vertex);
     }
   }
 
@@ -687,7 +684,7 @@ public static partial class Compress
     }
   }
 
-  internal partial class GraphEdgeBuilder : OptimizedClosures.FastFunc2<int, Indexer.Pair[], Unit>
+  internal partial class GraphEdgeBuilder : OptimizedClosures.FSharpFunc<int, Indexer.Pair[], Unit>
   {
     public byte[][] reads;
     public QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> graph;
@@ -701,7 +698,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class IdentityVertex : FastFunc<int, int>
+  internal class IdentityVertex : FSharpFunc<int, int>
   {
     internal IdentityVertex()
     {
@@ -713,7 +710,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class HasPositiveLength : FastFunc<Tuple<int, int, int>, bool>
+  internal class HasPositiveLength : FSharpFunc<Tuple<int, int, int>, bool>
   {
     internal HasPositiveLength()
     {
@@ -776,7 +773,7 @@ public static partial class Compress
     }
   }
 
-  internal class FirstBaseScore : FastFunc<int, int>
+  internal class FirstBaseScore : FSharpFunc<int, int>
   {
     public byte[] firstRead;
     public byte[] otherRead;
@@ -800,7 +797,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class EqualsMaxCheck : FastFunc<int, bool>
+  internal class EqualsMaxCheck : FSharpFunc<int, bool>
   {
     public int max;
     internal EqualsMaxCheck(int max)
@@ -814,7 +811,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class IdentityPosition : FastFunc<int, int>
+  internal class IdentityPosition : FSharpFunc<int, int>
   {
     internal IdentityPosition()
     {
@@ -869,7 +866,7 @@ public static partial class Compress
     }
   }
 
-  internal class FirstBaseScoreAlt : FastFunc<int, int>
+  internal class FirstBaseScoreAlt : FSharpFunc<int, int>
   {
     public byte[] firstRead;
     public byte[] otherRead;
@@ -893,7 +890,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class EqualsTargetCheck<T> : FastFunc<T, bool>
+  internal class EqualsTargetCheck<T> : FSharpFunc<T, bool>
   {
     public T max;
     internal EqualsTargetCheck(T max)
@@ -907,7 +904,7 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class IdentityRead : FastFunc<int, int>
+  internal class IdentityRead : FSharpFunc<int, int>
   {
     internal IdentityRead()
     {
@@ -919,10 +916,10 @@ public static partial class Compress
   }
 
   [Serializable]
-  internal class CounterNext : FastFunc<Unit, int>
+  internal class CounterNext : FSharpFunc<Unit, int>
   {
-    public Ref<int> count;
-    internal CounterNext(Ref<int> count)
+    public FSharpRef<int> count;
+    internal CounterNext(FSharpRef<int> count)
     {
       this.count = count;
     }
@@ -982,11 +979,11 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.AlignResult<T> obj)
     {
-      return CompareTo(obj, LanguagePrimitives.FSharpComparer());
+      return CompareTo(obj, LanguagePrimitives.GenericComparer);
     }
     public int CompareTo(object obj)
     {
@@ -995,22 +992,22 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.AlignResult<T> other = (Compress.AlignResult<T>)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<T>(comp, src, other.src);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp, src, other.src);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<T>(comp, dest2, other.dest2);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp, dest2, other.dest2);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<Compress.fromMatrix>(comp, lastMatrix, other.lastMatrix);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Compress.fromMatrix>(comp, lastMatrix, other.lastMatrix);
       if (result != 0)
       {
         return result;
       }
-      return LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<Compress.pred[,]>(comp, reverse, other.reverse);
+      return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Compress.pred[,]>(comp, reverse, other.reverse);
     }
     /// <summary>
     /// Fields are folded in reverse declaration order, so swapping src and dest changes the hash.
@@ -1027,10 +1024,10 @@ public static partial class Compress
     public bool Equals(object obj, IEqualityComparer comp)
     {
       Compress.AlignResult<T> other = (Compress.AlignResult<T>)obj;
-      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<T>(comp, src, other.src)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<T>(comp, dest2, other.dest2)
+      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, src, other.src)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, dest2, other.dest2)
         && lastMatrix.Equals(other.lastMatrix, comp)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<Compress.pred[,]>(comp, reverse, other.reverse);
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Compress.pred[,]>(comp, reverse, other.reverse);
     }
     public bool Equals(Compress.AlignResult<T> obj)
     {
@@ -1078,11 +1075,11 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.pred obj)
     {
-      return CompareTo(obj, LanguagePrimitives.FSharpComparer());
+      return CompareTo(obj, LanguagePrimitives.GenericComparer);
     }
     public int CompareTo(object obj)
     {
@@ -1091,12 +1088,12 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.pred other = (Compress.pred)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<Compress.direction>(comp, step, other.step);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Compress.direction>(comp, step, other.step);
       if (result != 0)
       {
         return result;
       }
-      return LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<Compress.fromMatrix>(comp, fromCell, other.fromCell);
+      return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Compress.fromMatrix>(comp, fromCell, other.fromCell);
     }
     public int GetHashCode(IEqualityComparer comp)
     {
@@ -1179,7 +1176,7 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.fromMatrix obj)
     {
@@ -1305,7 +1302,7 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.direction obj)
     {
@@ -1402,11 +1399,11 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.overlap_graph obj)
     {
-      return CompareTo(obj, LanguagePrimitives.FSharpComparer());
+      return CompareTo(obj, LanguagePrimitives.GenericComparer);
     }
     public int CompareTo(object obj)
     {
@@ -1415,17 +1412,17 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.overlap_graph other = (Compress.overlap_graph)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<byte[][]>(comp, reads2, other.reads2);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<byte[][]>(comp, reads2, other.reads2);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2);
       if (result != 0)
       {
         return result;
       }
-      return LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<Dictionary<QuickGraph.SEdge<int>, int>>(comp, costs, other.costs);
+      return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Dictionary<QuickGraph.SEdge<int>, int>>(comp, costs, other.costs);
     }
     public int GetHashCode(IEqualityComparer comp)
     {
@@ -1438,9 +1435,9 @@ public static partial class Compress
     public bool Equals(object obj, IEqualityComparer comp)
     {
       Compress.overlap_graph other = (Compress.overlap_graph)obj;
-      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<byte[][]>(comp, reads2, other.reads2)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<Dictionary<QuickGraph.SEdge<int>, int>>(comp, costs, other.costs);
+      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<byte[][]>(comp, reads2, other.reads2)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Dictionary<QuickGraph.SEdge<int>, int>>(comp, costs, other.costs);
     }
     public bool Equals(Compress.overlap_graph obj)
     {
@@ -1502,11 +1499,11 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     public int CompareTo(Compress.output_stream obj)
     {
-      return CompareTo(obj, LanguagePrimitives.FSharpComparer());
+      return CompareTo(obj, LanguagePrimitives.GenericComparer);
     }
     public int CompareTo(object obj)
     {
@@ -1515,22 +1512,22 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.output_stream other = (Compress.output_stream)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<IEnumerable<int>>(comp, roots2, other.roots2);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<int>>(comp, roots2, other.roots2);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<IEnumerable<int>>(comp, sources, other.sources);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<int>>(comp, sources, other.sources);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<IEnumerable<int>>(comp, dests, other.dests);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<int>>(comp, dests, other.dests);
       if (result != 0)
       {
         return result;
       }
-      return LanguagePrimitives.HashCompare.GenericComparisonIntrinsicBimodal<IEnumerable<Compress.segment>>(comp, codes, other.codes);
+      return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<Compress.segment>>(comp, codes, other.codes);
     }
     public int GetHashCode(IEqualityComparer comp)
     {
@@ -1544,10 +1541,10 @@ public static partial class Compress
     public bool Equals(object obj, IEqualityComparer comp)
     {
       Compress.output_stream other = (Compress.output_stream)obj;
-      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<IEnumerable<int>>(comp, roots2, other.roots2)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<IEnumerable<int>>(comp, sources, other.sources)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<IEnumerable<int>>(comp, dests, other.dests)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsicBimodal<IEnumerable<Compress.segment>>(comp, codes, other.codes);
+      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, roots2, other.roots2)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, sources, other.sources)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, dests, other.dests)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<Compress.segment>>(comp, codes, other.codes);
     }
     public bool Equals(Compress.output_stream obj)
     {
@@ -1605,7 +1602,7 @@ public static partial class Compress
     }
     public override int GetHashCode()
     {
-      return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+      return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
     }
     private static int CompareInts(int left, int right)
     {

@@ -8,6 +8,30 @@ namespace QuickGraph
     {
     }
 
+    /// <summary>Undirected graph (QuikGraph's).</summary>
+    public class UndirectedGraph<TVertex, TEdge> : QuikGraph.UndirectedGraph<TVertex, TEdge>
+        where TEdge : QuikGraph.IEdge<TVertex>
+    {
+        public UndirectedGraph(bool allowParallelEdges)
+            : base(allowParallelEdges)
+        {
+        }
+    }
+
+    /// <summary>Edge held as a value, so two edges with the same ends are equal as dictionary keys.</summary>
+    public struct SEdge<TVertex> : QuikGraph.IEdge<TVertex>
+    {
+        public SEdge(TVertex source, TVertex target)
+        {
+            Source = source;
+            Target = target;
+        }
+
+        public TVertex Source { get; }
+
+        public TVertex Target { get; }
+    }
+
     /// <summary>Vertex that carries the id it was given in the graph file.</summary>
     public abstract class IdentifiableVertex
     {
