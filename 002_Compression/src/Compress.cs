@@ -219,8 +219,8 @@ public static partial class Compress
   }
 
   /// <summary>
-  /// Builds the read array in placement order: position i receives the read whose value... read
-  /// index looked up as key i. The count check requires every read to have a placement.
+  /// Builds the read array in placement order: position i receives the read whose placement is i.
+  /// The count check requires every read to have a placement.
   /// </summary>
   public static byte[][] reorder(byte[][] reads, Dictionary<int, int> placements)
   {
@@ -230,7 +230,12 @@ public static partial class Compress
     {
       Operators.FailWith<Unit>("The numbers of reads and placements differ");
     }
-    return ArrayModule.Initialize<byte[]>(readCount, new Compress.ReadAtPlacement(reads, placements));
+    Dictionary<int, int> readAtPlacement = new Dictionary<int, int>(placementCount);
+    foreach (KeyValuePair<int, int> placement in placements)
+    {
+      readAtPlacement.Add(placement.Value, placement.Key);
+    }
+    return ArrayModule.Initialize<byte[]>(readCount, new Compress.ReadAtPlacement(reads, readAtPlacement));
   }
 
   internal class ReadAtPlacement : FSharpFunc<int, byte[]>
