@@ -13,10 +13,10 @@ namespace Tests
         private static readonly string[] Streams = { "src_loc", "lengths", "edits_src", "edits_dest", "edits_len", "script_length", "not_encoded" };
 
         /// <summary>Reads of 50 to 90 bases cut from one random sequence, as 0..3 base codes.</summary>
-        internal static byte[][] OverlappingReads(int count, int seed)
+        private static byte[][] OverlappingReads(int count, int seed)
         {
+            byte[] genome = IndexerTests.Bases(500, seed);
             var random = new Random(seed);
-            byte[] genome = Enumerable.Range(0, 500).Select(i => (byte)random.Next(4)).ToArray();
             return Enumerable.Range(0, count).Select(i =>
             {
                 int length = random.Next(50, 91);

@@ -8,7 +8,7 @@ namespace Tests
 {
     public class IndexerTests
     {
-        private static byte[] Bases(int length, int seed)
+        internal static byte[] Bases(int length, int seed)
         {
             var random = new Random(seed);
             return Enumerable.Range(0, length).Select(i => (byte)random.Next(4)).ToArray();
