@@ -24,9 +24,10 @@ namespace Tests
             }).ToArray();
         }
 
+        /// <summary>Each read under its header line, with an empty line between records.</summary>
         private static void WriteFasta(params string[] reads)
         {
-            File.WriteAllLines("reads.fa", reads.SelectMany((read, i) => new[] { ">read" + i, read }));
+            File.WriteAllLines("reads.fa", reads.SelectMany((read, i) => new[] { ">read" + i, read, "" }));
         }
 
         private static int[] Ints(string name)

@@ -70,6 +70,12 @@ namespace Tests
             Assert.Equal(expected, written(5, 12));
             Assert.Equal(3 + 7, Indexer.overlap2reads_quick(reads, 0, 1, 3, null));
             Assert.Equal(expected, written(3, 10));
+            // Read 0 holds its first window twice; that window keeps position 0 and the seeds after
+            // the repeat are still found.
+            byte[] window = Bases(12, 13);
+            byte[][] repeat = { window.Concat(window).Concat(Bases(20, 14)).ToArray(), window.Concat(Bases(20, 14)).ToArray() };
+            Assert.Equal(21, Indexer.overlap2reads_quick(repeat, 0, 1, 0, null));
+            Assert.Equal(Enumerable.Range(0, 21).Select(p => Tuple.Create(1, p == 0 ? 0 : p + 12, p)), written(0, 21));
             Assert.Equal(0, Indexer.overlap2reads(reads, 0, 2, 0));
         }
 

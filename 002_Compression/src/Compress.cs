@@ -265,11 +265,11 @@ public static partial class Compress
     }
     public IEnumerator<string> GetEnumerator()
     {
-      // The whole file is loaded at once. A line starting with '>' is a header and is skipped.
-      // Sequences split over several lines become separate reads.
+      // The whole file is loaded at once. A line starting with '>' is a header and is skipped, as
+      // is an empty line. Sequences split over several lines become separate reads.
       foreach (string line in File.ReadAllLines(filename))
       {
-        if (line[0] != '>')
+        if (line.Length > 0 && line[0] != '>')
         {
           yield return line;
         }

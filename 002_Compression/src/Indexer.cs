@@ -203,8 +203,9 @@ public static partial class Indexer
 
     /// <summary>
     /// Appends one entry to the shared scratch buffers for every read1 seed also found in read0,
-    /// starting at init_count, and returns the new count. The caller must keep init_count plus the
-    /// number of hits within the buffer size.
+    /// starting at init_count, and returns the new count. A window that read0 holds twice is matched
+    /// at its first position. The caller must keep init_count plus the number of hits within the
+    /// buffer size.
     /// </summary>
     public static int overlap2reads_quick(byte[][] reads, int read0index, int read1index, int init_count, FSharpOption<Dictionary<int, int>> seeds_opt)
     {
@@ -218,7 +219,7 @@ public static partial class Indexer
             {
                 int[] read0Seeds = genseeds(read0);
                 for (int position = 0; position < read0Seeds.Length; position++)
-                    built.Add(read0Seeds[position], position);
+                    built.TryAdd(read0Seeds[position], position);
             }
             catch (Exception)
             {
