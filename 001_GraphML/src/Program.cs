@@ -55,7 +55,8 @@ namespace GraphML
 
             // The path is relative, so it resolves against the working directory. FileMode.Open
             // throws if the file is absent.
-            using (var reader = XmlReader.Create(File.Open("graph.xml",FileMode.Open)))
+            using (var stream = File.Open("graph.xml",FileMode.Open))
+            using (var reader = XmlReader.Create(stream))
             {
                 // GraphML ids become vertex and edge ids through these factories. The name and
                 // flag attributes are filled from matching XmlAttribute names.
