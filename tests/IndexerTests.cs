@@ -72,8 +72,8 @@ namespace Tests
             Assert.Equal(expected, written(3, 10));
             // Read 0 holds its first window twice; that window keeps position 0 and the seeds after
             // the repeat are still found.
-            byte[] window = Bases(12, 13);
-            byte[][] repeat = { window.Concat(window).Concat(Bases(20, 14)).ToArray(), window.Concat(Bases(20, 14)).ToArray() };
+            byte[] window = Bases(12, 13), tail = Bases(20, 14);
+            byte[][] repeat = { window.Concat(window).Concat(tail).ToArray(), window.Concat(tail).ToArray() };
             Assert.Equal(21, Indexer.overlap2reads_quick(repeat, 0, 1, 0, null));
             Assert.Equal(Enumerable.Range(0, 21).Select(p => Tuple.Create(1, p == 0 ? 0 : p + 12, p)), written(0, 21));
             Assert.Equal(0, Indexer.overlap2reads(reads, 0, 2, 0));
