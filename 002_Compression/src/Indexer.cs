@@ -10,22 +10,22 @@ public static partial class Indexer
 {
     public static int KmerLength
     {
-        get { return Lookup.HeaderSize; }
+        get { return Lookup.KmerLength; }
     }
 
     public static byte threshold
     {
-        get { return Lookup.DefaultFlag; }
+        get { return Lookup.Threshold; }
     }
 
     public static int START_COST
     {
-        get { return Lookup.ItemLimit; }
+        get { return Lookup.StartCost; }
     }
 
     public static int CHAR_COST
     {
-        get { return Lookup.InitialStep; }
+        get { return Lookup.CharCost; }
     }
 
     public static Tuple<int, int> PairToTuple(Pair p)
@@ -35,17 +35,17 @@ public static partial class Indexer
 
     public static int[] neighborScr
     {
-        get { return Lookup.LargeBuffer; }
+        get { return Lookup.NeighborScratch; }
     }
 
     public static int[] thisPosScr
     {
-        get { return Lookup.MediumBuffer; }
+        get { return Lookup.ThisPosScratch; }
     }
 
     public static int[] neighbPosScr
     {
-        get { return Lookup.SecondaryBuffer; }
+        get { return Lookup.NeighborPosScratch; }
     }
 
     public static IEnumerable<int> genseeds_slow(byte[] read)
