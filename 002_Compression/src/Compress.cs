@@ -121,10 +121,8 @@ public static partial class Compress
   /// edge of the neighbour it is copied from. Roots come from two places: vertices whose tree edge
   /// is unprofitable, and every read that received no encoding.
   /// </summary>
-  public static Tuple<HashSet<int>, Dictionary<int, QuickGraph.SEdge<int>>> filter_roots(int num_reads, Dictionary<QuickGraph.SEdge<int>, int> edgeCosts_mst_tuple_0, IEnumerable<KeyValuePair<int, QuickGraph.SEdge<int>>> edgeCosts_mst_tuple_1)
+  public static Tuple<HashSet<int>, Dictionary<int, QuickGraph.SEdge<int>>> filter_roots(int num_reads, Dictionary<QuickGraph.SEdge<int>, int> edgeCost, IEnumerable<KeyValuePair<int, QuickGraph.SEdge<int>>> mst)
   {
-    Dictionary<QuickGraph.SEdge<int>, int> edgeCost = edgeCosts_mst_tuple_0;
-    IEnumerable<KeyValuePair<int, QuickGraph.SEdge<int>>> mst = edgeCosts_mst_tuple_1;
     HashSet<int> roots = new HashSet<int>();
     Dictionary<int, QuickGraph.SEdge<int>> encoded_reads = new Dictionary<int, QuickGraph.SEdge<int>>(1000);
     FSharpFunc<int, FSharpFunc<QuickGraph.SEdge<int>, FSharpOption<int>>> is_unprofitable_edge = new Compress.EncodeIfProfitable(edgeCost, encoded_reads);
@@ -138,10 +136,8 @@ public static partial class Compress
     return new Tuple<HashSet<int>, Dictionary<int, QuickGraph.SEdge<int>>>(roots, encoded_reads);
   }
 
-  public static Tuple<HashSet<int>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>>> encode(byte[][] reads, Dictionary<int, List<Indexer.Seed>> seed_index, HashSet<int> roots_and_encoded_reads_0, Dictionary<int, QuickGraph.SEdge<int>> roots_and_encoded_reads_1)
+  public static Tuple<HashSet<int>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>>> encode(byte[][] reads, Dictionary<int, List<Indexer.Seed>> seed_index, HashSet<int> roots, Dictionary<int, QuickGraph.SEdge<int>> encoded_reads)
   {
-    HashSet<int> roots = roots_and_encoded_reads_0;
-    Dictionary<int, QuickGraph.SEdge<int>> encoded_reads = roots_and_encoded_reads_1;
     PrintfModule.PrintFormat<Unit>(new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Entering encode\n"));
     // Lazy. A script is computed for each encoded read only when the result is enumerated, and
     // again on every enumeration.
@@ -172,10 +168,8 @@ public static partial class Compress
   /// them. Both the placements and the code stream depend on that order staying the same between
   /// the two enumerations.
   /// </summary>
-  public static Tuple<Dictionary<int, int>, Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>> generate_code_seqs(byte[][] reads, HashSet<int> roots_codes_0, IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> roots_codes_1)
+  public static Tuple<Dictionary<int, int>, Tuple<IEnumerable<byte[]>, IEnumerable<Tuple<int, int, Tuple<int, int, int>[], byte[]>>>> generate_code_seqs(byte[][] reads, HashSet<int> roots, IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> codes)
   {
-    HashSet<int> roots = roots_codes_0;
-    IEnumerable<Tuple<int, int, Tuple<int, int, int>[]>> codes = roots_codes_1;
     IEnumerable<byte[]> rootReads = new Compress.RootReadsSeq(reads, roots);
     Dictionary<int, int> placements = new Dictionary<int, int>();
     SeqModule.IterateIndexed<int>(new Compress.RecordPlacement(placements), roots);
