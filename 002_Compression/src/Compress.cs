@@ -675,10 +675,10 @@ public static partial class Compress
     /// Edge weight for the tree algorithm is the cost negated. A minimum spanning tree over these
     /// weights keeps the highest-cost edges. Edges missing from the table weigh 0.
     /// </summary>
-    internal double Invoke(QuickGraph.SEdge<int> arg)
+    internal double Invoke(QuickGraph.SEdge<int> edge)
     {
       int cost = 0;
-      edgeCost.TryGetValue(arg, out cost);
+      edgeCost.TryGetValue(edge, out cost);
       return -(double)cost;
     }
   }
@@ -717,9 +717,9 @@ public static partial class Compress
     /// <summary>
     /// Keeps only runs that copy at least one base.
     /// </summary>
-    public override bool Invoke(Tuple<int, int, int> tupledArg)
+    public override bool Invoke(Tuple<int, int, int> run)
     {
-      int length = tupledArg.Item3;
+      int length = run.Item3;
       return length > 0;
     }
   }
@@ -922,7 +922,7 @@ public static partial class Compress
     {
       this.count = count;
     }
-    public override int Invoke(Unit unitVar0)
+    public override int Invoke(Unit unit)
     {
       // The count is increased before it is read, so numbering starts at 1, not 0.
       Operators.op_ColonEquals<int>(count, Operators.op_Dereference<int>(count) + 1);

@@ -439,7 +439,7 @@ public static partial class Indexer
             this.seeds_to_reads = seeds_to_reads;
         }
 
-        public override Unit Invoke(int argindex, byte[] read)
+        public override Unit Invoke(int index, byte[] read)
         {
             int[] seeds = genseeds(read);
             for (int position = 0; position < seeds.Length; position++)
@@ -453,7 +453,7 @@ public static partial class Indexer
                 }
                 // Positions are added in increasing read and position order when reads are fed in
                 // index order, which is the order the BinarySearch calls rely on.
-                readPositions.Add(new Seed(argindex, position));
+                readPositions.Add(new Seed(index, position));
             }
             return null;
         }
