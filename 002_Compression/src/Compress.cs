@@ -39,7 +39,7 @@ public static partial class Compress
     // list comes out in ascending position order because each run is prepended.
     Compress.pred[,] reverse = alignment.reverse;
     T[] src = alignment.src;
-    T[] dest = alignment.dest2;
+    T[] dest = alignment.dest;
     Compress.fromMatrix matrix = alignment.lastMatrix;
     FSharpList<Tuple<int, int, int>> script = FSharpList<Tuple<int, int, int>>.Empty;
     int srcPos = ArrayModule.Length<T>(src) - 1;
@@ -938,7 +938,7 @@ public static partial class Compress
   public sealed class AlignResult<T> : IStructuralEquatable, IStructuralComparable, IComparable
   {
     internal T src;
-    internal T dest2;
+    internal T dest;
     internal Compress.fromMatrix lastMatrix;
     internal Compress.pred[,] reverse;
     public T Src
@@ -952,7 +952,7 @@ public static partial class Compress
     {
       get
       {
-        return dest2;
+        return dest;
       }
     }
     public Compress.fromMatrix LastMatrix
@@ -972,7 +972,7 @@ public static partial class Compress
     public AlignResult(T src, T dest, Compress.fromMatrix lastMatrix, Compress.pred[,] reverse)
     {
       this.src = src;
-      this.dest2 = dest;
+      this.dest = dest;
       this.lastMatrix = lastMatrix;
       this.reverse = reverse;
     }
@@ -996,7 +996,7 @@ public static partial class Compress
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp, dest2, other.dest2);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp, dest, other.dest);
       if (result != 0)
       {
         return result;
@@ -1016,7 +1016,7 @@ public static partial class Compress
       int hash = 0;
       hash = -1640531527 + (comp.GetHashCode(reverse) + ((hash << 6) + (hash >> 2)));
       hash = -1640531527 + (comp.GetHashCode(lastMatrix) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (comp.GetHashCode(dest2) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (comp.GetHashCode(dest) + ((hash << 6) + (hash >> 2)));
       hash = -1640531527 + (comp.GetHashCode(src) + ((hash << 6) + (hash >> 2)));
       return hash;
     }
@@ -1024,14 +1024,14 @@ public static partial class Compress
     {
       Compress.AlignResult<T> other = (Compress.AlignResult<T>)obj;
       return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, src, other.src)
-        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, dest2, other.dest2)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, dest, other.dest)
         && lastMatrix.Equals(other.lastMatrix, comp)
         && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Compress.pred[,]>(comp, reverse, other.reverse);
     }
     public bool Equals(Compress.AlignResult<T> obj)
     {
       return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(src, obj.src)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(dest2, obj.dest2)
+        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(dest, obj.dest)
         && lastMatrix.Equals(obj.lastMatrix)
         && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Compress.pred[,]>(reverse, obj.reverse);
     }
@@ -1366,21 +1366,21 @@ public static partial class Compress
   [Serializable]
   public sealed class overlap_graph : IStructuralEquatable, IStructuralComparable, IComparable
   {
-    internal byte[][] reads2;
-    internal QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> graph2;
+    internal byte[][] reads;
+    internal QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> graph;
     internal Dictionary<QuickGraph.SEdge<int>, int> costs;
     public byte[][] Reads
     {
       get
       {
-        return reads2;
+        return reads;
       }
     }
     public QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> Graph
     {
       get
       {
-        return graph2;
+        return graph;
       }
     }
     public Dictionary<QuickGraph.SEdge<int>, int> Costs
@@ -1392,8 +1392,8 @@ public static partial class Compress
     }
     public overlap_graph(byte[][] reads, QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>> graph, Dictionary<QuickGraph.SEdge<int>, int> costs)
     {
-      reads2 = reads;
-      graph2 = graph;
+      this.reads = reads;
+      this.graph = graph;
       this.costs = costs;
     }
     public override int GetHashCode()
@@ -1411,12 +1411,12 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.overlap_graph other = (Compress.overlap_graph)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<byte[][]>(comp, reads2, other.reads2);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<byte[][]>(comp, reads, other.reads);
       if (result != 0)
       {
         return result;
       }
-      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2);
+      result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph, other.graph);
       if (result != 0)
       {
         return result;
@@ -1427,21 +1427,21 @@ public static partial class Compress
     {
       int hash = 0;
       hash = -1640531527 + (comp.GetHashCode(costs) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (comp.GetHashCode(graph2) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (comp.GetHashCode(reads2) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (comp.GetHashCode(graph) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (comp.GetHashCode(reads) + ((hash << 6) + (hash >> 2)));
       return hash;
     }
     public bool Equals(object obj, IEqualityComparer comp)
     {
       Compress.overlap_graph other = (Compress.overlap_graph)obj;
-      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<byte[][]>(comp, reads2, other.reads2)
-        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph2, other.graph2)
+      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<byte[][]>(comp, reads, other.reads)
+        && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(comp, graph, other.graph)
         && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Dictionary<QuickGraph.SEdge<int>, int>>(comp, costs, other.costs);
     }
     public bool Equals(Compress.overlap_graph obj)
     {
-      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<byte[][]>(reads2, obj.reads2)
-        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(graph2, obj.graph2)
+      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<byte[][]>(reads, obj.reads)
+        && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<QuickGraph.UndirectedGraph<int, QuickGraph.SEdge<int>>>(graph, obj.graph)
         && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Dictionary<QuickGraph.SEdge<int>, int>>(costs, obj.costs);
     }
     public override bool Equals(object obj)
@@ -1457,7 +1457,7 @@ public static partial class Compress
   [Serializable]
   public sealed class output_stream : IStructuralEquatable, IStructuralComparable, IComparable
   {
-    internal IEnumerable<int> roots2;
+    internal IEnumerable<int> roots;
     internal IEnumerable<int> sources;
     internal IEnumerable<int> dests;
     internal IEnumerable<Compress.segment> codes;
@@ -1465,7 +1465,7 @@ public static partial class Compress
     {
       get
       {
-        return roots2;
+        return roots;
       }
     }
     public IEnumerable<int> Sources
@@ -1491,7 +1491,7 @@ public static partial class Compress
     }
     public output_stream(IEnumerable<int> roots, IEnumerable<int> sources, IEnumerable<int> dests, IEnumerable<Compress.segment> codes)
     {
-      roots2 = roots;
+      this.roots = roots;
       this.sources = sources;
       this.dests = dests;
       this.codes = codes;
@@ -1511,7 +1511,7 @@ public static partial class Compress
     public int CompareTo(object obj, IComparer comp)
     {
       Compress.output_stream other = (Compress.output_stream)obj;
-      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<int>>(comp, roots2, other.roots2);
+      int result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<int>>(comp, roots, other.roots);
       if (result != 0)
       {
         return result;
@@ -1534,20 +1534,20 @@ public static partial class Compress
       hash = -1640531527 + (comp.GetHashCode(codes) + ((hash << 6) + (hash >> 2)));
       hash = -1640531527 + (comp.GetHashCode(dests) + ((hash << 6) + (hash >> 2)));
       hash = -1640531527 + (comp.GetHashCode(sources) + ((hash << 6) + (hash >> 2)));
-      hash = -1640531527 + (comp.GetHashCode(roots2) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (comp.GetHashCode(roots) + ((hash << 6) + (hash >> 2)));
       return hash;
     }
     public bool Equals(object obj, IEqualityComparer comp)
     {
       Compress.output_stream other = (Compress.output_stream)obj;
-      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, roots2, other.roots2)
+      return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, roots, other.roots)
         && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, sources, other.sources)
         && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<int>>(comp, dests, other.dests)
         && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<Compress.segment>>(comp, codes, other.codes);
     }
     public bool Equals(Compress.output_stream obj)
     {
-      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IEnumerable<int>>(roots2, obj.roots2)
+      return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IEnumerable<int>>(roots, obj.roots)
         && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IEnumerable<int>>(sources, obj.sources)
         && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IEnumerable<int>>(dests, obj.dests)
         && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IEnumerable<Compress.segment>>(codes, obj.codes);
