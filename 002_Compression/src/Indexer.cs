@@ -597,8 +597,8 @@ public static partial class Indexer
         public int tag;
         public const int tag_Left = 0;
         public const int tag_Right = 1;
-        internal static readonly Direction Left_uniq = new Direction(0);
-        internal static readonly Direction Right_uniq = new Direction(1);
+        internal static readonly Direction Left_uniq = new Direction(tag_Left);
+        internal static readonly Direction Right_uniq = new Direction(tag_Right);
 
         public int Tag
         {
@@ -617,7 +617,7 @@ public static partial class Indexer
 
         public bool IsLeft()
         {
-            return tag == 0;
+            return tag == tag_Left;
         }
 
         public static Direction Left
@@ -632,7 +632,7 @@ public static partial class Indexer
 
         public bool IsRight()
         {
-            return tag == 1;
+            return tag == tag_Right;
         }
 
         public static Direction Right
@@ -665,7 +665,7 @@ public static partial class Indexer
 
         public int GetHashCode(IEqualityComparer comp)
         {
-            return tag == 0 ? 0 : 1;
+            return tag == tag_Left ? 0 : 1;
         }
 
         public bool Equals(object obj, IEqualityComparer comp)
