@@ -16,8 +16,7 @@ public static partial class Compress
   public static FSharpFunc<Unit, int> counter()
   {
     FSharpRef<int> count = Operators.Ref<int>(0);
-    FSharpFunc<Unit, int> next = new Compress.CounterNext(count);
-    return next;
+    return new Compress.CounterNext(count);
   }
 
   /// <summary>
@@ -159,8 +158,7 @@ public static partial class Compress
     // This is shared mutable state between the runs. Enumerating the result a second time would
     // start from the stale position, so the result is materialised once into an array.
     FSharpRef<int> current_position = Operators.Ref<int>(0);
-    byte[] notEncoded = SeqModule.ToArray<byte>(new Compress.EncodedBytesSeq(dest, edits_append, current_position));
-    return notEncoded;
+    return SeqModule.ToArray<byte>(new Compress.EncodedBytesSeq(dest, edits_append, current_position));
   }
 
   /// <summary>

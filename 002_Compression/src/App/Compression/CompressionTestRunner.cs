@@ -8,7 +8,7 @@ namespace App.Compression {
         /// Single entry point; all work is delegated to Compress.test.
         /// </summary>
         public static void RunCompressionTest() {
-             Compress. test();
+             Compress.test();
             }
         }
     }
