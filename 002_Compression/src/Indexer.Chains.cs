@@ -146,7 +146,7 @@ public static partial class Indexer
         }
     }
 
-    internal partial class SpecializedSeedsToReads<T>
+    internal partial class SeedSetCollector<T>
     {
         public override Unit Invoke(T index, byte[] read)
         {

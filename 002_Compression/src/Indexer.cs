@@ -92,7 +92,7 @@ public static partial class Indexer
     {
         var seeds_to_reads = new Dictionary<int, HashSet<int>>(reads.Length);
         var seeds = new HashSet<int>();
-        var collector = new SpecializedSeedsToReads<int>(seeds);
+        var collector = new SeedSetCollector<int>(seeds);
         for (int index = 0; index < reads.Length; index++)
             collector.Invoke(index, reads[index]);
         foreach (int seed in seeds)
@@ -532,11 +532,11 @@ public static partial class Indexer
     }
 
     [Serializable]
-    internal partial class SpecializedSeedsToReads<T> : OptimizedClosures.FSharpFunc<T, byte[], Unit>
+    internal partial class SeedSetCollector<T> : OptimizedClosures.FSharpFunc<T, byte[], Unit>
     {
         public HashSet<int> seeds;
 
-        internal SpecializedSeedsToReads(HashSet<int> seeds)
+        internal SeedSetCollector(HashSet<int> seeds)
         {
             this.seeds = seeds;
         }
